@@ -22,12 +22,12 @@ internal sealed class InfInfo
 
     public static InfInfo Parse(string text) => new()
     {
-        Services = AddServiceRx.Matches(text).Cast<Match>()
+        Services = AddServiceRx.Matches(text)
             .Select(m => m.Groups[1].Value.Trim())
             .Where(s => s.Length > 0)
             .Distinct(StringComparer.OrdinalIgnoreCase)
             .ToList(),
-        HardwareIds = ModelRx.Matches(text).Cast<Match>()
+        HardwareIds = ModelRx.Matches(text)
             .SelectMany(m => m.Groups[1].Value.Split(','))
             .Select(s => s.Trim())
             .Where(s => s.Length > 0 && !DecorationRx.IsMatch(s))
